@@ -5,6 +5,18 @@ using System.Linq;
 namespace SerialMonitor
 {
     /// <summary>
+    /// Overall health of the communication, as judged from the detections
+    /// </summary>
+    public enum SystemState
+    {
+        Unknown,
+        Normal,
+        Degraded,
+        Unstable,
+        Faulty
+    }
+    
+    /// <summary>
     /// Represents a single message for analysis
     /// </summary>
     public class AnalyzedMessage

@@ -19,6 +19,7 @@ namespace SerialMonitor
 
         private readonly List<SerialMessage> messageBuffer;
         private readonly HttpClient httpClient;
+        private readonly string apiBaseUrl;
         private int messagesSinceLastAnalysis;
         private AIInsight lastInsight;
         private bool isAnalyzing;
@@ -46,6 +47,12 @@ namespace SerialMonitor
             {
                 httpClient.DefaultRequestHeaders.Add("x-api-key", apiKey);
                 httpClient.DefaultRequestHeaders.Add("anthropic-version", "2023-06-01");
+            }
+
+            apiBaseUrl = Environment.GetEnvironmentVariable("ANTHROPIC_BASE_URL");
+            if (string.IsNullOrEmpty(apiBaseUrl))
+            {
+                apiBaseUrl = "https://api.anthropic.com";
             }
 
             messagesSinceLastAnalysis = 0;
@@ -244,7 +251,7 @@ Be specific about timing, data patterns, protocol structure. Think like an engin
                     Encoding.UTF8,
                     "application/json");
 
-                var response = await httpClient.PostAsync("https://api.anthropic.com/v1/messages", content);
+                var response = await httpClient.PostAsync(apiBaseUrl.TrimEnd('/') + "/v1/messages", content);
                 
                 if (!response.IsSuccessStatusCode)
                 {

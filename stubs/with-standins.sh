@@ -10,12 +10,13 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 export SERIAL_PORT=${SERIAL_PORT:-/dev/ttyUSB7} SERIAL_DEVICE=${SERIAL_DEVICE:-/tmp/serialmonitor-device}
-export ANTHROPIC_BASE_URL=http://127.0.0.1:${API_PORT:-8765} ANTHROPIC_API_KEY=${ANTHROPIC_API_KEY:-standin-key}
+api_port=${API_PORT:-8765}
+export ANTHROPIC_BASE_URL=http://127.0.0.1:$api_port ANTHROPIC_API_KEY=${ANTHROPIC_API_KEY:-standin-key}
 gcc -shared -fPIC -o "$here/modem-lines.so" "$here/modem-lines.c" -ldl
 socat pty,raw,echo=0,link="$SERIAL_PORT" pty,raw,echo=0,link="$SERIAL_DEVICE" & socat_pid=$!
-python3 "$here/messages-api.py" "${API_PORT:-8765}" & api_pid=$!
+python3 "$here/messages-api.py" "$api_port" & api_pid=$!
 trap 'kill $socat_pid $api_pid 2>/dev/null' EXIT
-until [ -e "$SERIAL_PORT" ] && [ -e "$SERIAL_DEVICE" ] && (exec 3<>/dev/tcp/127.0.0.1/"${API_PORT:-8765}") 2>/dev/null; do
+until [ -e "$SERIAL_PORT" ] && [ -e "$SERIAL_DEVICE" ] && (exec 3<>/dev/tcp/127.0.0.1/$api_port) 2>/dev/null; do
     kill -0 $socat_pid $api_pid
     sleep 0.2
 done

@@ -207,7 +207,8 @@ namespace SerialMonitor.Tests
                 Assert.Equal(window.Log, File.ReadAllText(savePath));
 
                 window.Click("btnClearLog");
-                Assert.Equal(new[] { "Log and analysis buffers cleared" }, window.Log.Trim().Split('\n').Select(line => line.Substring(line.IndexOf("] [INFO] ") + 9)));
+                Assert.Single(window.Log.Trim().Split('\n'));
+                Assert.Equal(new[] { "Log and analysis buffers cleared" }, window.Logged("[INFO]"));
                 Assert.Equal("Waiting for protocol data...", window.Text("txtDecoded"));
                 Assert.Equal(0, window.Get<LocalAnalysisEngine>("localEngine").AnalyzeNow().MessagesAnalyzed);
             }

@@ -55,19 +55,13 @@ namespace SerialMonitor.Tests
         /// <summary>Chooses the stand-in device's port and connects; returns what the device received.</summary>
         public string Connect()
         {
-            OpenDevice();
+            device = new SerialPort(DevicePath, 9600);
+            device.Open();
+            device.DiscardInBuffer();
             Choose("cmbComPort", Port);
             Click("btnConnect");
             Assert.StartsWith("Status: Connected: " + Port, Text("lblStatus"));
             return DeviceReads(1);
-        }
-
-        public void OpenDevice()
-        {
-            if (device != null) return;
-            device = new SerialPort(DevicePath, 9600);
-            device.Open();
-            device.DiscardInBuffer();
         }
 
         /// <summary>Waits for the device end to hold at least count bytes and reads them all.</summary>

@@ -27,15 +27,13 @@ def analyse(context):
     patterns = [f"{rx} RX and {tx} TX messages over {span:.2f} s"]
     recommendations = []
     health = "Normal"
-    for content, count in contents.most_common():
-        if count < 3:
-            break
-        patterns.append(f"'{content.strip()}' repeated {count} times")
-    if len(patterns) > 1:
+    repeats = [(content, count) for content, count in contents.most_common() if count >= 3]
+    patterns += [f"'{content.strip()}' repeated {count} times" for content, count in repeats]
+    if repeats:
         health = "Degraded"
         recommendations.append({"action": "Check why the same message repeats",
                                 "reasoning": patterns[1], "priority": "Medium",
-                                "confidence": round(min(0.95, 0.5 + contents.most_common(1)[0][1] / 20), 2)})
+                                "confidence": round(min(0.95, 0.5 + repeats[0][1] / 20), 2)})
     if rx == 0:
         health = "Unstable"
         patterns.append("No RX messages: the device sent nothing back")

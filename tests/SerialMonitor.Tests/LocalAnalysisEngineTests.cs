@@ -36,8 +36,10 @@ namespace SerialMonitor.Tests
             return messages;
         }
 
-        private static string[] Found(RuleEvaluator rule, List<AnalyzedMessage> messages) =>
-            rule.Evaluate(messages).Select(d => $"{d.Severity}: {d.Description}").ToArray();
+        private static string[] Found(RuleEvaluator rule, List<AnalyzedMessage> messages) => Described(rule.Evaluate(messages));
+
+        private static string[] Described(IEnumerable<Detection> detections) =>
+            detections.Select(d => $"{d.Severity}: {d.Description}").ToArray();
 
         private static AnalysisResult Analyze(LocalAnalysisEngine engine, IEnumerable<AnalyzedMessage> messages)
         {
@@ -64,7 +66,7 @@ namespace SerialMonitor.Tests
             Assert.Equal(TimeSpan.FromMilliseconds(9900), stuck.TimeWindow);
             Assert.Equal(SystemState.Unstable, stuck.State);
             Assert.Equal(SystemState.Unstable, engine.GetCurrentState());
-            Assert.Contains("Critical: Identical message repeated 100 times", stuck.Detections.Select(d => $"{d.Severity}: {d.Description}"));
+            Assert.Contains("Critical: Identical message repeated 100 times", Described(stuck.Detections));
             Assert.Equal("🔴 1 critical issue(s) detected requiring immediate attention.", stuck.Insights[0]);
             Assert.Equal("  • Identical message repeated 100 times", stuck.Insights[1]);
             Assert.Equal(new[] { "Check device firmware or reset device" }, stuck.Recommendations.Select(r => r.Action));

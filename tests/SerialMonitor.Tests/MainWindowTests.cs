@@ -45,14 +45,13 @@ namespace SerialMonitor.Tests
                 Assert.False(window.Get<SerialPort>("serialPort").IsOpen);
                 Assert.True(window.Get<ComboBox>("cmbBaudRate").Enabled);
 
-                // A pty keeps no parity or data bits, and refuses a change of nothing else, so the baud changes too.
-                window.Choose("cmbBaudRate", "57600");
+                // A pty keeps no parity or data bits; stubs/modem-lines.c lets it take them, as a real port does.
                 window.Choose("cmbDataBits", "7");
                 window.Choose("cmbParity", "Even");
                 window.Check("chkAutoConnect", true);
                 window.Get<ComboBox>("cmbComPort").SelectedIndex = -1;
                 window.Choose("cmbComPort", Window.Port);
-                Assert.Equal($"Status: Connected: {Window.Port} @ 57600 7-E-2", window.Text("lblStatus"));
+                Assert.Equal($"Status: Connected: {Window.Port} @ 19200 7-E-2", window.Text("lblStatus"));
                 window.Choose("cmbBaudRate", "115200");
                 Assert.Equal($"Status: Connected: {Window.Port} @ 115200 7-E-2", window.Text("lblStatus"));
                 Assert.StartsWith("speed 115200 baud;", PortSettings());

@@ -99,8 +99,9 @@ namespace SerialMonitor.Tests
             Assert.Equal("Communication appears stable with no anomalies detected.", quiet.Insights[0]);
             Assert.Empty(quiet.Recommendations);
 
-            // twelve one-byte "?" messages with an 11 s gap: three critical detections and a warning
+            // twelve one-byte messages that decoded to "?" (from 0xBF), with an 11 s gap: three critical detections and a warning
             var faulty = Repeat(12, "?");
+            faulty.ForEach(m => m.RawData = new byte[] { 0xBF });
             faulty.Skip(6).ToList().ForEach(m => m.Timestamp = m.Timestamp.AddSeconds(11));
             AnalysisResult broken = Analyze(new LocalAnalysisEngine(), faulty);
             Assert.Equal(SystemState.Faulty, broken.State);
@@ -158,7 +159,9 @@ namespace SerialMonitor.Tests
         public void FramingFlagsMoreThanAFifthMalformedAndMoreThanThirtyPercentNullMessages()
         {
             var rule = new FramingErrorRule();
-            var twoBad = Rx(100, "A?", "B?", "C", "D", "E", "F", "G", "H", "I", "J");
+            var twoBad = Rx(100, "A", "B", "C", "D", "E", "F", "G", "H", "I", "WHY?");
+            twoBad[0].TextContent = "A?";
+            twoBad[1].TextContent = "B?";
             Assert.Empty(Found(rule, twoBad));
             twoBad[2].TextContent = "C?";
             twoBad.Add(Message(0, Encoding.ASCII.GetBytes("K?"), "TX"));
@@ -215,6 +218,8 @@ namespace SerialMonitor.Tests
             byte[] everyByte = Enumerable.Range(0, 256).Select(b => (byte)b).ToArray();
             Assert.Equal(new[] { "Critical: High noise level detected in communication" },
                 Found(rule, Enumerable.Range(0, 10).Select(i => Message(i * 100, everyByte)).ToList()));
+            Assert.Equal(new[] { "Critical: High noise level detected in communication" }, Found(rule, Enumerable.Range(0, 10)
+                .Select(i => Message(i * 100, Enumerable.Range(i * 64, 64).Select(b => (byte)(b * 97)).ToArray())).ToList()));
             Assert.Empty(Found(rule, Rx(100, "a", "b", "c", "d", "e", "ffff", "gggg", "hhhh", "iiii", "jjjj")));
             Assert.Equal(new[] { "Warning: Many fragmented short messages" },
                 Found(rule, Rx(100, "a", "b", "c", "d", "e", "f", "gggg", "hhhh", "iiii", "jjjj")));

@@ -161,6 +161,7 @@ namespace SerialMonitor.Tests
             yield return new object[] { gps, null, "📅 DATE/TIME PACKET:\n  Time: 2026-12-10 18:46:31\n  🌍 GPS Data Present:\n     Raw: 12 34 56 78 0A 0B 0C 0D\n" };
             yield return new object[] { info.ToArray(), "<\\0,HV,1.2;SV,3.4.5;PV,2;SN,VR123>", "ℹ\uFE0F DEVICE INFO:\n  Hardware Version: 1.2\n  Software Version: 3.4.5\n  Protocol Version: 2\n  Serial Number: VR123\n" };
             yield return new object[] { new byte[] { 0x3C, 0x00, 0x38, 0x01, 0x07, 0x3E }, "<\\08\\x01\\x07>", "💚 HEARTBEAT:\n  Status: 01\n  Sequence: 07\n" };
+            yield return new object[] { new byte[] { 0x3C, 0x00, 0x38, 0x81, 0xFF, 0x3E }, "<\\08\\x81\\xFF>", "💚 HEARTBEAT:\n  Status: 81\n  Sequence: FF\n" };
             yield return new object[] { new byte[] { 0x3C, 0x01, 0x02, 0x03, 0x04, 0x3E }, null, "📦 COMMAND: 0x01 0x02\n  SubCmd: 0x03\n  Length: 6 bytes\n" };
             yield return new object[] { new byte[] { 0x3C, 0x00, 0x38, 0x3E }, null, waiting };
             yield return new object[] { new byte[] { 0x3C, 0x00, 0x38, 0x01, 0x07, 0x00 }, null, waiting };

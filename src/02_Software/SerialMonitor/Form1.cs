@@ -284,7 +284,7 @@ namespace SerialMonitor
                 // Set buffer sizes
                 serialPort.ReadBufferSize = 4096;
                 serialPort.WriteBufferSize = 2048;
-                serialPort.Encoding = Encoding.ASCII;
+                serialPort.Encoding = Encoding.GetEncoding(28591); // Latin-1: every byte 0-255 stands as one char
 
                 // Open port
                 serialPort.Open();
@@ -523,7 +523,7 @@ namespace SerialMonitor
             {
                 try
                 {
-                    byte[] rawBytes = Encoding.ASCII.GetBytes(data);
+                    byte[] rawBytes = serialPort.Encoding.GetBytes(data);
                     aiEngine.AddMessage(DateTime.Now, "RX", data, rawBytes);
                 }
                 catch { }
@@ -532,7 +532,7 @@ namespace SerialMonitor
             // Add to LOCAL analysis engine (PRIMARY for offline)
             try
             {
-                byte[] rawBytes = Encoding.ASCII.GetBytes(data);
+                byte[] rawBytes = serialPort.Encoding.GetBytes(data);
                 localEngine.AddMessage(DateTime.Now, "RX", rawBytes, data);
             }
             catch { }
@@ -574,7 +574,7 @@ namespace SerialMonitor
             else
             {
                 // Always decode and show raw data for debugging
-                byte[] bytes = Encoding.ASCII.GetBytes(data);
+                byte[] bytes = serialPort.Encoding.GetBytes(data);
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 System.Text.StringBuilder hexSb = new System.Text.StringBuilder();
                 
@@ -697,7 +697,7 @@ namespace SerialMonitor
                 {
                     try
                     {
-                        byte[] rawBytes = Encoding.ASCII.GetBytes(dataToSend);
+                        byte[] rawBytes = serialPort.Encoding.GetBytes(dataToSend);
                         aiEngine.AddMessage(DateTime.Now, "TX", txtSend.Text, rawBytes);
                     }
                     catch { }
@@ -706,7 +706,7 @@ namespace SerialMonitor
                 // Add TX message to LOCAL analysis engine (PRIMARY for offline)
                 try
                 {
-                    byte[] rawBytes = Encoding.ASCII.GetBytes(dataToSend);
+                    byte[] rawBytes = serialPort.Encoding.GetBytes(dataToSend);
                     localEngine.AddMessage(DateTime.Now, "TX", rawBytes, txtSend.Text);
                 }
                 catch { }

@@ -44,8 +44,8 @@ namespace SerialMonitor
                     }
                 }
                 
-                // Check if text contains replacement characters
-                if (msg.TextContent.Contains("�") || msg.TextContent.Contains("?"))
+                // Check if text contains replacement characters ('?' only where the raw byte was not one)
+                if (msg.TextContent.Contains("�") || msg.TextContent.Count(c => c == '?') > msg.RawData.Count(b => b == (byte)'?'))
                 {
                     malformedCount++;
                 }

@@ -25,8 +25,9 @@ namespace SerialMonitor
             if (rxMessages.Count < 10)
                 return detections;
 
-            // Calculate average entropy (randomness indicator)
-            var avgEntropy = rxMessages.Average(m => CalculateEntropy(m.RawData));
+            // Calculate average entropy per byte over all received bytes (randomness indicator;
+            // one short message alone holds too few bytes to come near the maximum)
+            var avgEntropy = CalculateEntropy(rxMessages.SelectMany(m => m.RawData).ToArray());
             
             // High entropy (>0.9) suggests noise or encrypted data
             if (avgEntropy > 0.9)

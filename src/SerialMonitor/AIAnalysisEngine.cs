@@ -116,8 +116,11 @@ namespace SerialMonitor
         /// </summary>
         private async Task AnalyzeMessagesAsync()
         {
-            if (isAnalyzing) return;
-            isAnalyzing = true;
+            lock (messageBuffer)
+            {
+                if (isAnalyzing) return;
+                isAnalyzing = true;
+            }
 
             try
             {

@@ -261,7 +261,7 @@ namespace SerialMonitor
             this.grpConnection.Controls.Add(this.lblStatus);
             this.grpConnection.Location = new System.Drawing.Point(12, 12);
             this.grpConnection.Name = "grpConnection";
-            this.grpConnection.Size = new System.Drawing.Size(300, 450);
+            this.grpConnection.Size = new System.Drawing.Size(300, 280);
             this.grpConnection.TabIndex = 0;
             this.grpConnection.TabStop = false;
             this.grpConnection.Text = "Connection Settings";
@@ -422,7 +422,7 @@ namespace SerialMonitor
             this.txtDecoded.Name = "txtDecoded";
             this.txtDecoded.ReadOnly = true;
             this.txtDecoded.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.txtDecoded.Size = new System.Drawing.Size(270, 135);
+            this.txtDecoded.Size = new System.Drawing.Size(270, 80);
             this.txtDecoded.TabIndex = 15;
             this.txtDecoded.Text = "Waiting for protocol data...";
 

@@ -553,7 +553,7 @@ namespace SerialMonitor
                 }
                 else
                 {
-                    messages = new string[] { bufferContent };
+                    messages = new string[] { bufferContent, string.Empty };
                 }
 
                 for (int i = 0; i < messages.Length - 1; i++)

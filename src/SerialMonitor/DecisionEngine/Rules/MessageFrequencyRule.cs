@@ -68,7 +68,7 @@ namespace SerialMonitor
             var firstHalf = intervals.Take(midpoint).Average();
             var secondHalf = intervals.Skip(midpoint).Average();
             
-            if (Math.Abs(firstHalf - secondHalf) > firstHalf * 0.5)
+            if (Math.Abs(firstHalf - secondHalf) > firstHalf * 0.5 && firstHalf > 0)
             {
                 detections.Add(new Detection
                 {

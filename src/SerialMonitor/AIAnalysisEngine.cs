@@ -250,7 +250,7 @@ Be specific about timing, data patterns, protocol structure. Think like an engin
                 };
 
                 var content = new StringContent(
-                    Newtonsoft.Json.JsonConvert.SerializeObject(requestBody),
+                    JsonConvert.SerializeObject(requestBody),
                     Encoding.UTF8,
                     "application/json");
 
@@ -262,7 +262,7 @@ Be specific about timing, data patterns, protocol structure. Think like an engin
                 }
 
                 var responseText = await response.Content.ReadAsStringAsync();
-                dynamic result = Newtonsoft.Json.JsonConvert.DeserializeObject(responseText);
+                dynamic result = JsonConvert.DeserializeObject(responseText);
                 
                 // Extract text from Claude response
                 string aiResponse = result.content[0].text;
@@ -274,7 +274,7 @@ Be specific about timing, data patterns, protocol structure. Think like an engin
                 if (jsonStart >= 0 && jsonEnd > jsonStart)
                 {
                     string jsonPart = aiResponse.Substring(jsonStart, jsonEnd - jsonStart + 1);
-                    dynamic analysis = Newtonsoft.Json.JsonConvert.DeserializeObject(jsonPart);
+                    dynamic analysis = JsonConvert.DeserializeObject(jsonPart);
                     
                     var insight = new AIInsight
                     {

@@ -51,7 +51,7 @@ namespace SerialMonitor
                 return "Invalid message (missing < > markers)";
             }
 
-            System.Text.StringBuilder result = new System.Text.StringBuilder();
+            StringBuilder result = new StringBuilder();
 
             byte cmd = data[1];
             byte subCmd = data[2];
@@ -100,7 +100,7 @@ namespace SerialMonitor
                 result.AppendLine("ℹ\uFE0F DEVICE INFO:");
                 
                 // Extract ASCII portion
-                System.Text.StringBuilder asciiPart = new System.Text.StringBuilder();
+                StringBuilder asciiPart = new StringBuilder();
                 for (int i = 3; i < data.Length - 1; i++)
                 {
                     if (data[i] >= 32 && data[i] <= 126)
@@ -575,8 +575,8 @@ namespace SerialMonitor
             {
                 // Always decode and show raw data for debugging
                 byte[] bytes = serialPort.Encoding.GetBytes(data);
-                System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                System.Text.StringBuilder hexSb = new System.Text.StringBuilder();
+                StringBuilder sb = new StringBuilder();
+                StringBuilder hexSb = new StringBuilder();
                 
                 foreach (byte b in bytes)
                 {
@@ -628,7 +628,7 @@ namespace SerialMonitor
                         statusTimer?.Dispose();
                     }
                 },
-                null, 100, System.Threading.Timeout.Infinite);
+                null, 100, Timeout.Infinite);
         }
 
         private string GetDelimiter()
@@ -805,7 +805,7 @@ namespace SerialMonitor
 
         private void txtSend_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == (char)13 && chkSendOnEnter.Checked)
+            if (e.KeyChar == '\r' && chkSendOnEnter.Checked)
             {
                 e.Handled = true;
                 btnSend_Click(sender, e);

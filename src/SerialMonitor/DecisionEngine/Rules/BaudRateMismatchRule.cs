@@ -48,8 +48,8 @@ namespace SerialMonitor
             }
 
             // Check 3: Pattern of 0xFF bytes (common with framing errors at lower baud rates)
-            var allFFBytes = rxMessages.Sum(m => m.RawData.Count(b => b == 0xFF || b == 0x00));
-            if (allFFBytes > totalBytes * 0.4)
+            var ffOrNullBytes = rxMessages.Sum(m => m.RawData.Count(b => b == 0xFF || b == 0x00));
+            if (ffOrNullBytes > totalBytes * 0.4)
             {
                 mismatchIndicators++;
             }
@@ -97,7 +97,7 @@ namespace SerialMonitor
                         { "IndicatorsTriggered", mismatchIndicators },
                         { "NonPrintablePercent", nonPrintable * 100.0 / totalBytes },
                         { "ReplacementChars", replacementChars },
-                        { "FramingErrorPercent", allFFBytes * 100.0 / totalBytes }
+                        { "FramingErrorPercent", ffOrNullBytes * 100.0 / totalBytes }
                     }
                 });
             }
